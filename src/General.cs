@@ -457,6 +457,9 @@ namespace MonkeySheet
                     Items.Add(_menuSetNumberOfRowsCols);
                 }
 
+                // Shown only to a form that listens, as NewForm's fixed grid is never resized.
+                _menuSetNumberOfRowsCols.Visible = _setNumberOfRowsColsClicked != null;
+
                 if(Items.Contains(_menuChange)) 
                 {
                     Items.Remove(_menuChange);

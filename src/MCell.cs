@@ -74,6 +74,7 @@ namespace MonkeySheet
     {
       Coords = coords;
       _bgColour = _defaultColour;
+      _justification = DEFAULT_ALIGNMENT;
     }
 
     protected Dictionary<string, string> GetFidsFromMessage(string values)

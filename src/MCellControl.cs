@@ -121,7 +121,7 @@ namespace MonkeySheet
         void Label1MouseEnter(object sender, System.EventArgs e)
         {
             var xPriceCell = _cell as MPriceCell;
-            if (xPriceCell != null) _tooltits.Show(xPriceCell.Epic, label1);
+            if (xPriceCell != null) _tooltits.SetToolTip(label1, xPriceCell.Epic);
         }
 
         void Label1MouseLeave(object sender, System.EventArgs e)

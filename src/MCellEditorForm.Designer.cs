@@ -56,7 +56,7 @@ namespace MonkeySheet
             // 
             this.panelWithBorder1.BackColor = System.Drawing.Color.Black;
             this.panelWithBorder1.BorderColor = System.Drawing.Color.Gray;
-            this.panelWithBorder1.BordersToPaint = L2.CommonControls.PanelWithBorder.EBorders.Bottom;
+            this.panelWithBorder1.BordersToPaint = L2.CommonControls.PanelWithBorder.EBorders.BorderBottom;
             this.panelWithBorder1.BorderThickness = ((uint)(1u));
             this.panelWithBorder1.Controls.Add(this.lblFromOffer);
             this.panelWithBorder1.Controls.Add(this.saveButton);

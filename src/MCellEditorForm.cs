@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing.Printing;
 using L2.CommonControls;
 using System.Drawing;
-using GeneralFunctions;
 using System.Timers;
 
 namespace MonkeySheet

@@ -16,8 +16,8 @@ namespace MonkeySheet
     public class MPriceCell : MCell
     {
         private const string BLANK_TOKEN = "--";
-        private double _ask;
-        private double _bid;
+        private double _ask = double.NaN;
+        private double _bid = double.NaN;
         private string _epic;
         private InstrumentDefinitionOTC _instrumentOtc;
         private InstrumentDefinition _instrument;

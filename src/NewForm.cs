@@ -335,11 +335,11 @@ namespace MonkeySheet
         {
             _fontSize = _monkeyMenu.FontSize;
             _fontSizeChanged = true;
-            // Disposing the BackgroundWorker raises its Disposed event. That handler then rebuilds
-            // the layout for the new font and starts a fresh worker, so the subscription must come
-            // before Dispose.
-            _priceCheckerWorker.Disposed += _priceCheckerWorker_Disposed;
+            // Once the BackgroundWorker is disposed, the Disposed handler rebuilds the layout for
+            // the new font and starts a fresh worker. It is called here, because not every
+            // runtime's BackgroundWorker raises Disposed (Mono's does not).
             _priceCheckerWorker.Dispose();
+            _priceCheckerWorker_Disposed(_priceCheckerWorker, EventArgs.Empty);
         }
 
         void MonkeyMenuPasteClicked(object sender, EventArgs e)
@@ -464,17 +464,21 @@ namespace MonkeySheet
         }
 
         /// <summary>
-        /// Runs on a background thread. Every 200 ms it invalidates the rectangle of each stale
-        /// cell, and it exits only once the form is disposed.
+        /// Runs on a background thread. Every 200 ms it has the UI thread, which owns the map of
+        /// cells and the window, invalidate the rectangle of each stale cell, and it exits only
+        /// once the form is disposed.
         /// </summary>
         private void PriceCheckerWorker(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
             while (true)
             {
-                foreach (var cell in _cellHandler.MapOfCells)
+                BeginInvoke(new MethodInvoker(() =>
                 {
-                    if (cell.Value.Stale) Invalidate(new Rectangle(cell.Value.ScreenCoords, new Size(_columnsArray[cell.Value.Coords.X - 1], CellHeight)));
-                }
+                    foreach (var cell in _cellHandler.MapOfCells)
+                    {
+                        if (cell.Value.Stale) Invalidate(new Rectangle(cell.Value.ScreenCoords, new Size(_columnsArray[cell.Value.Coords.X - 1], CellHeight)));
+                    }
+                }));
 
                 System.Threading.Thread.Sleep(200);
                 if (IsDisposed) return;
