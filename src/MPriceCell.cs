@@ -392,7 +392,12 @@ namespace MonkeySheet
         /// </returns>
         public override string ToString()
         {
+            // A blackout is only how the cell is shown: while it lasts, the cell's own colour
+            // from before it is what is written.
+            Color shown = this.BgColour;
+            this.BgColour = this._displayState == MarketStatusState.BlackedOut ? this._prevCol : shown;
             StringBuilder s = new StringBuilder(base.ToString());
+            this.BgColour = shown;
             // Written as tag, separator, value pairs that the string constructor reads back
             // through GetFidsFromMessage.
             s.AppendFormat("{0}{1}{2}{3}", MCellHandler.TAG_EPIC, SEPERATOR, this.Epic, SEPERATOR);

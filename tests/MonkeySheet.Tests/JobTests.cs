@@ -54,7 +54,7 @@ namespace MonkeySheet.Tests
         }
 
         [Fact]
-        public void PriceCellsShowTheFeedAndBlackOutWhileTheMarketIsShut()
+        public void PriceCellsShowTheFeedAndBlackOutWhileTheMarketIsShutButSaveTheirOwnColour()
         {
             Reset(null, "GBPUSD,1.27184,1.27213,Normal,3");
             var handler = new MCellHandler();
@@ -73,6 +73,7 @@ namespace MonkeySheet.Tests
 
                 Prices("GBPUSD,1.27184,1.27213,Undefined,5");
                 Assert.True(WaitFor(() => cell.DisplayText() == string.Empty));
+                Assert.Contains("Ty^P^X#1#Y#1#Bg#-32#Ep#GBPUSD#Fi#2^", handler.ToString());
                 Assert.Equal(Color.Black.ToArgb(), cell.BgColour.ToArgb());
 
                 Prices("GBPUSD,1.27184,1.27213,Normal,5");
