@@ -174,8 +174,9 @@ namespace MonkeySheet
             try
             {
                 // Pricing is dropped before the cell leaves the pricing map, because the
-                // instrument is read from the cell being removed.
-                if (cell is MPriceCell)
+                // instrument is read from the cell being removed. A cell refused for a duplicate
+                // epic holds no pricing, so the other cell's is left alone.
+                if (cell is MPriceCell && _pricingCells.ContainsValue((MPriceCell)cell))
                 {
                     var pCell = cell as MPriceCell;
 
@@ -193,8 +194,8 @@ namespace MonkeySheet
         }
 
         /// <summary>
-        /// Any cell already at these coordinates is replaced. If it is a price cell, it is
-        /// unsubscribed and its epic freed first, so the epic can be used again.
+        /// Any cell already at these coordinates is replaced. If it is a price cell that holds its
+        /// epic, it is unsubscribed and its epic freed first, so the epic can be used again.
         /// </summary>
         public void AddCell(MCell cell, bool activeNow)
         {
@@ -204,7 +205,7 @@ namespace MonkeySheet
                 {
                     var existingCell = _mapOfCells[cell.Coords];
 
-                    if(existingCell is MPriceCell)
+                    if(existingCell is MPriceCell && _pricingCells.ContainsValue((MPriceCell)existingCell))
                     {
                         var existingpCell = existingCell as MPriceCell;
 
@@ -217,10 +218,9 @@ namespace MonkeySheet
                 }
 
                 // Update col & row counts...
-                if (cell.Coords.X > _numCols) _numCols++;
-                // Each count grows by at most one per call. The row and column counts only stay
-                // right when cells arrive at coordinates next to the current edge.
-                if (cell.Coords.Y > _numRows) _numRows++;
+                if (cell.Coords.X > _numCols) _numCols = cell.Coords.X;
+                // Each count grows to reach the cell, so cells may arrive in any order.
+                if (cell.Coords.Y > _numRows) _numRows = cell.Coords.Y;
 
                 _mapOfCells.Add(cell.Coords, cell);
 
@@ -229,8 +229,8 @@ namespace MonkeySheet
                     var pCell = cell as MPriceCell;
 
                     // An epic may belong to only one price cell. A duplicate raises an error,
-                    // which the catch below shows in a message box, and that happens after the
-                    // cell has already gone into the map.
+                    // which the catch below shows in a message box. The cell stays in the map,
+                    // so the grid has no gap, but it holds no pricing.
                     if (_pricingCells.ContainsKey(pCell.Epic))
                         throw new Exception("epic already exists");
 
@@ -251,13 +251,13 @@ namespace MonkeySheet
         /// <summary>
         /// Called by the price handler with batches of updates. Each update is looked up by its
         /// symbol in the map keyed by epic, so a subscribed symbol must equal the cell's epic.
-        /// Updates with no L1 data are skipped.
+        /// Updates with no L1 data, or for a symbol that no cell holds, are skipped.
         /// </summary>
         private void PriceCb(List<PriceUpdateL1> prices)
         {
             foreach(var price in prices)
             {
-                if (price.L1 != null)
+                if (price.L1 != null && _pricingCells.ContainsKey(price.Symbol))
                 {
                     _pricingCells[price.Symbol].Ask = price.L1.BestAsk;
                     _pricingCells[price.Symbol].Bid = price.L1.BestBid;
@@ -307,7 +307,7 @@ namespace MonkeySheet
 
         /// <summary>
         /// Every instrument is unsubscribed before the maps are emptied. Once the maps are cleared,
-        /// the instruments can no longer be reached.
+        /// the instruments can no longer be reached. The grid is then 0 x 0.
         /// </summary>
         public void ClearDown()
         {
@@ -318,6 +318,7 @@ namespace MonkeySheet
 
             _pricingCells.Clear();
             _mapOfCells.Clear();
+            _numRows = _numCols = 0;
         }
 
         public static readonly string CAPTION = "L2";
@@ -464,6 +465,8 @@ namespace MonkeySheet
                 {
                     Items.Remove(_menuChange);
                 }
+
+                EnableOrDisableL2Items(false);
             }
             else
             {
@@ -694,24 +697,23 @@ namespace MonkeySheet
                     _fontSize = value;
                     var evt = _fontSizeChangedEvent;
 
-                    // The matching menu item is checked only when someone is subscribed. Without a
-                    // subscriber, the size changes but the checkmarks stay as they were. A value
-                    // that matches no item leaves the checkmarks unchanged.
+                    // The matching menu item is checked whether or not someone is subscribed. A
+                    // value that matches no item leaves the checkmarks unchanged.
                     if(evt != null)
                     {
                         evt(this, new EventArgs());
-
-                        if (float.Parse(_menuFontSizeXxLarge.Tag.ToString()) == value)
-                            _menuFontSizeXxLarge.Checked = true;
-                        else if (float.Parse(_menuFontSizeXLarge.Tag.ToString()) == value)
-                            _menuFontSizeXLarge.Checked = true;
-                        else if (float.Parse(_menuFontSizeLarge.Tag.ToString()) == value)
-                            _menuFontSizeLarge.Checked = true;
-                        else if (float.Parse(_menuFontSizeMedium.Tag.ToString()) == value)
-                            _menuFontSizeMedium.Checked = true;
-                        else if (float.Parse(_menuFontSizeNormal.Tag.ToString()) == value)
-                            _menuFontSizeNormal.Checked = true;
                     }
+
+                    if (float.Parse(_menuFontSizeXxLarge.Tag.ToString()) == value)
+                        _menuFontSizeXxLarge.Checked = true;
+                    else if (float.Parse(_menuFontSizeXLarge.Tag.ToString()) == value)
+                        _menuFontSizeXLarge.Checked = true;
+                    else if (float.Parse(_menuFontSizeLarge.Tag.ToString()) == value)
+                        _menuFontSizeLarge.Checked = true;
+                    else if (float.Parse(_menuFontSizeMedium.Tag.ToString()) == value)
+                        _menuFontSizeMedium.Checked = true;
+                    else if (float.Parse(_menuFontSizeNormal.Tag.ToString()) == value)
+                        _menuFontSizeNormal.Checked = true;
                 }
             }
         }

@@ -19,6 +19,11 @@ namespace MonkeySheet
             {
                 components.Dispose();
             }
+            // A cell may live on after its control, so it stops raising colour changes here.
+            if (disposing && (_cell != null))
+            {
+                _cell.ColChange -= CellColChange;
+            }
             base.Dispose(disposing);
         }
 

@@ -26,6 +26,8 @@ namespace MonkeySheet
             get { return _cell; }
             set
             {
+                // The last cell's colour changes are no longer this control's.
+                if (_cell != null) _cell.ColChange -= CellColChange;
                 _cell = value;
                 _cell.ColChange += CellColChange;
                 BackColor = _cell.BgColour;
@@ -44,8 +46,11 @@ namespace MonkeySheet
 
         public void SetTextSize(float size)
         {
-            // Only the default size is regular; every other size is bold.
+            // Only the default size is regular; every other size is bold. The last font is this
+            // control's own, so it is released.
+            var oldFont = label1.Font;
             label1.Font = new System.Drawing.Font("Arial", size, size == DEFAULT_TEXT_SIZE ? System.Drawing.FontStyle.Regular : System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, (byte)0);
+            oldFont.Dispose();
         }
 
         public bool Stale{get{ return _cell.Stale; }}

@@ -45,8 +45,8 @@ namespace MonkeySheet
 
         /// <summary>
         /// Setting comboBoxCellType.SelectedItem raises SelectedValueChanged. That handler resets
-        /// the text box and the third combo to their defaults. So the text and alignment below must
-        /// be written after the type is selected, or they are overwritten.
+        /// the text box and the third combo to their defaults. So the text, alignment and digit
+        /// count below must be written after the type is selected, or they are overwritten.
         /// </summary>
         protected override void OnLoad( EventArgs e )
         {
@@ -68,6 +68,10 @@ namespace MonkeySheet
                 MPriceCell cell = cellBeingEdited as MPriceCell;
                 comboBoxCellType.SelectedItem = NAME_PRICE_CELL; 
                 textBoxSecondParam.Text = cell.Epic;
+                // The cell's own digit count is shown, so saving unchanged keeps it. A count the
+                // list does not offer keeps the default.
+                if ( cell.NumLeadingFigsToRemove >= 1 && cell.NumLeadingFigsToRemove <= comboBoxThirdParam.Items.Count )
+                    comboBoxThirdParam.SelectedIndex = cell.NumLeadingFigsToRemove - 1;
             }
             else  comboBoxCellType.SelectedIndex = 0;
 

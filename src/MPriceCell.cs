@@ -257,7 +257,9 @@ namespace MonkeySheet
             {
                 this._epic = value;
                 // A new handler is made on each set, and the update subscription is made only when
-                // no instrument came back, so a later update can fill it in.
+                // no instrument came back, so a later update can fill it in. The last epic's
+                // instrument is dropped first, as it is not this one's.
+                this._instrument = this._instrumentOtc = null;
                 InstrumentDefinition_Handler instHandler = new InstrumentDefinition_Handler();
                 this.Instrument = instHandler.AddInstrument(value);
                 if (this._instrument == null)

@@ -62,8 +62,9 @@ namespace MonkeySheet
       string fontage = _configSingleton.GetOption("MONKEY_FONTAGE");
 
       float fontageAsFloat;
-      // A missing or unparsable value leaves the menu's current font size as it is.
-      if (Single.TryParse(fontage, out fontageAsFloat))
+      // A missing or unparsable value leaves the menu's current font size as it is. It is read
+      // with the invariant culture it was saved with.
+      if (Single.TryParse(fontage, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fontageAsFloat))
       {
         _monkeyMenu.FontSize = fontageAsFloat;
       }
@@ -160,21 +161,21 @@ namespace MonkeySheet
     }
 
     /// <summary>
-    /// This may be called off the UI thread, so only the dialogs and the timer are touched here;
-    /// the grid itself is rebuilt inside BeginInvoke.
+    /// This may be called off the UI thread, so the dialogs, the timer and the grid are all
+    /// handled inside BeginInvoke.
     /// </summary>
     public void ProcessNewQuoteView(IList<Quote> quotes)
     {
-      if (_editorForm.Visible)
-        _editorForm.Close();
-      if (_setRowsColsForm.Visible)
-        _setRowsColsForm.Close();
-      // Rendering is stopped so the tick cannot walk the control map while it is being cleared and
-      // rebuilt.
-      _priceTimer.Stop();
-
       BeginInvoke((MethodInvoker)delegate()
       {
+        if (_editorForm.Visible)
+          _editorForm.Close();
+        if (_setRowsColsForm.Visible)
+          _setRowsColsForm.Close();
+        // Rendering is stopped so the tick cannot walk the control map while it is being cleared
+        // and rebuilt.
+        _priceTimer.Stop();
+
         try
         {
           if (_cellHandler != null)
@@ -652,6 +653,10 @@ namespace MonkeySheet
       if (disposing)
       {
         _priceTimer.Stop();
+        _suspendPricingTimer.Dispose();
+        _editorForm.Dispose();
+        _setRowsColsForm.Dispose();
+        _monkeyMenu.Dispose();
         if (components != null) components.Dispose();
         if (_cellHandler != null) _cellHandler.Dispose();
         InstrumentDefinitionService.Instance.OnDownloadComplete -= Instance_OnDownloadComplete;

@@ -142,8 +142,9 @@ namespace MonkeySheet
             const string fontOptionName = "MONKEY_FONTAGE";
             string optionValue = _configSingleton.GetOption(fontOptionName);
             float fontValue;
-            // A missing or unparsable option leaves the menu's current font size unchanged.
-            if (float.TryParse(optionValue, out fontValue))
+            // A missing or unparsable option leaves the menu's current font size unchanged. It is
+            // read with the invariant culture it was saved with.
+            if (float.TryParse(optionValue, NumberStyles.Float, CultureInfo.InvariantCulture, out fontValue))
             {
                 _monkeyMenu.FontSize = fontValue;
             }
@@ -158,13 +159,13 @@ namespace MonkeySheet
             // exist.
             if (_cellHandler.MapOfCells.Count > 0) return;
 
-            if (_editorForm.Visible) _editorForm.Close();
-
-            // The quotes may arrive off the UI thread, so building the grid and sizing the form
-            // are marshalled onto the form's thread.
+            // The quotes may arrive off the UI thread, so closing the editor, building the grid
+            // and sizing the form are marshalled onto the form's thread.
             BeginInvoke(new MethodInvoker(
                 () =>
                 {
+                    if (_editorForm.Visible) _editorForm.Close();
+
                     try
                     {
                         _cellHandler.AddQuotes(quotes);
@@ -465,8 +466,8 @@ namespace MonkeySheet
 
         /// <summary>
         /// Runs on a background thread. Every 200 ms it has the UI thread, which owns the map of
-        /// cells and the window, invalidate the rectangle of each stale cell, and it exits only
-        /// once the form is disposed.
+        /// cells and the window, invalidate the rectangle of each stale cell, and it exits once
+        /// the form is disposed or a font change has put a new worker in its place.
         /// </summary>
         private void PriceCheckerWorker(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
@@ -481,7 +482,7 @@ namespace MonkeySheet
                 }));
 
                 System.Threading.Thread.Sleep(200);
-                if (IsDisposed) return;
+                if (IsDisposed || sender != _priceCheckerWorker) return;
             }
         }
 

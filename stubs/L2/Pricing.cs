@@ -97,11 +97,14 @@ namespace L2.Business.Pricing.L1
             string[] lines;
             try
             {
-                lines = File.ReadAllLines(DataFolder.File("prices.txt"));
+                // Opened so that it can still be written while it is read: a line read half
+                // written is skipped, or read again whole on a later tick, as it has changed.
+                using (var reader = new StreamReader(new FileStream(DataFolder.File("prices.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    lines = reader.ReadToEnd().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
             catch (IOException)
             {
-                // No prices file, or one being written: try again on the next tick.
+                // No prices file: try again on the next tick.
                 return;
             }
 

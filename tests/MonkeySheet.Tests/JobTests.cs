@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using L2.Business;
 using L2.Business.QuoteView;
 using L2.GeneralFunctionLibrary.Launcher;
 using Xunit;
@@ -99,9 +101,13 @@ namespace MonkeySheet.Tests
                     Menu(form).CurrentCell = Cells(form)[coords];
                     WhenShown(editor, () =>
                     {
-                        Get<ComboBox>(editor, "comboBoxCellType").SelectedItem = type;
-                        Get<TextBox>(editor, "textBoxSecondParam").Text = second;
-                        Get<ComboBox>(editor, "comboBoxThirdParam").SelectedItem = third;
+                        // With no type the cell is saved as the editor shows it.
+                        if (type != null)
+                        {
+                            Get<ComboBox>(editor, "comboBoxCellType").SelectedItem = type;
+                            Get<TextBox>(editor, "textBoxSecondParam").Text = second;
+                            Get<ComboBox>(editor, "comboBoxThirdParam").SelectedItem = third;
+                        }
                         Click(Get<Control>(editor, "saveButton"));
                     });
                     Item(Menu(form), "_menuChange").PerformClick();
@@ -115,7 +121,9 @@ namespace MonkeySheet.Tests
                 Assert.Contains("Ty^Te^X#1#Y#2#Bg#-2302756#Tx#Oil#Ju#MiddleRight^", Stored("layout.txt"));
 
                 edit(new Point(2, 2), "Price Cell", "USDJPY", "3 digits");
+                edit(new Point(2, 1), null, null, null);
                 Assert.Contains("Ty^P^X#2#Y#2#Bg#-32#Ep#USDJPY#Fi#3^", Stored("layout.txt"));
+                Assert.Contains("Ty^P^X#2#Y#1#Bg#-32#Ep#GBPUSD#Fi#2^", Stored("layout.txt"));
 
                 var committed = Stored("layout.txt");
                 edit(new Point(1, 2), "Price Cell", "GBPUSD", "2 digits");
@@ -148,9 +156,11 @@ namespace MonkeySheet.Tests
             using (var form = OpenNewForm())
             {
                 var fontSize = Item(Menu(form), "_menuFontSize");
+                var worker = Get<System.ComponentModel.BackgroundWorker>(form, "_priceCheckerWorker");
                 fontSize.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == "Large").PerformClick();
                 Assert.True(WaitFor(() => form.ClientSize.Width == 1025));
                 Assert.Equal(new Point(141, 0), Cells(form)[new Point(2, 1)].ScreenCoords);
+                Assert.True(WaitFor(() => !worker.IsBusy), "the last price checker still runs");
             }
 
             Assert.Contains("MONKEY_FONTAGE=12", Stored("options.txt"));
@@ -226,7 +236,7 @@ namespace MonkeySheet.Tests
         }
 
         [Fact]
-        public void MonkeyFormStartsWithItsTimeCellThenDrawsTheStoredLayoutInRowsAndColumns()
+        public void MonkeyFormStartsWithItsTimeCellThenDrawsTheStoredLayoutAndFontSize()
         {
             Reset(null);
 #pragma warning disable 618
@@ -239,11 +249,24 @@ namespace MonkeySheet.Tests
             }
 
             Reset(Ti(1, 1) + Te(2, 1, "A much wider heading") + Te(1, 2, "Oil") + P(2, 2, "BRENT"));
+            CentralConfigOptionRepository.Instance.ChangeOption("MONKEY_FONTAGE", "9.5");
             using (var form = new MonkeyForm())
 #pragma warning restore 618
             {
-                form.Show();
-                Assert.True(WaitFor(() => form.Controls.Count == 4));
+                // A decimal comma in the regional settings still reads the saved size right.
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    form.Show();
+                    Assert.True(WaitFor(() => form.Controls.Count == 4));
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+
+                Assert.Equal(9.5f, Menu(form).FontSize);
                 var controls = form.Controls.OfType<MCellControl>().ToDictionary(control => control.Cell.Coords);
                 Assert.Equal(controls[new Point(2, 1)].Bounds.X, controls[new Point(2, 2)].Bounds.X);
                 Assert.Equal(controls[new Point(2, 1)].Width, controls[new Point(2, 2)].Width);

@@ -49,9 +49,16 @@ namespace MonkeySheet.Tests
             L2Application.Commands = new Recorder();
         }
 
+        /// <summary>
+        /// Written, as the feed's stand-in reads it, so that either may have it open meanwhile.
+        /// </summary>
         public static void Prices(params string[] lines)
         {
-            File.WriteAllLines(Path.Combine(Folder, "prices.txt"), lines);
+            using (var writer = new StreamWriter(new FileStream(Path.Combine(Folder, "prices.txt"), FileMode.Create, FileAccess.Write, FileShare.ReadWrite)))
+            {
+                foreach (var line in lines)
+                    writer.WriteLine(line);
+            }
         }
 
         public static string Stored(string name)
@@ -127,6 +134,24 @@ namespace MonkeySheet.Tests
 
                 timer.Dispose();
                 act();
+            };
+            timer.Start();
+        }
+
+        /// <summary>
+        /// Closes the next message box with this caption once it is up, as a person's OK would.
+        /// </summary>
+        public static void WhenAsked(string caption)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Text == caption);
+                if (box == null)
+                    return;
+
+                timer.Dispose();
+                box.Close();
             };
             timer.Start();
         }

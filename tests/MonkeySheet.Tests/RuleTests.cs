@@ -40,6 +40,12 @@ namespace MonkeySheet.Tests
             Assert.Equal(2, _handler.NumCols);
             Assert.Equal(2, _handler.NumRows);
             Assert.Equal(4, _handler.MapOfCells.Count);
+
+            _handler.ClearDown();
+            Assert.Empty(_handler.SetNumberOfRowsAndCols(1, 1));
+            _handler.AddCell(new MTextCell(new Point(3, 2)), false);
+            Assert.Equal(3, _handler.NumCols);
+            Assert.Equal(2, _handler.NumRows);
         }
 
         [Fact]
@@ -51,6 +57,11 @@ namespace MonkeySheet.Tests
             Assert.False(_handler.CanAddCell(new MPriceCell(new Point(2, 1), "GBPUSD", 2)));
             Assert.True(_handler.CanAddCell(new MPriceCell(new Point(2, 1), "USDJPY", 2)));
             Assert.True(_handler.CanAddCell(new MTextCell(new Point(1, 1))));
+
+            WhenAsked(MCellHandler.CAPTION);
+            _handler.AddCell(new MPriceCell(new Point(1, 2), "GBPUSD", 2), true);
+            _handler.SetNumberOfRowsAndCols(1, 1);
+            Assert.Equal(new Point(1, 1), _handler.PricingCells["GBPUSD"].Coords);
         }
 
         [Fact]
@@ -80,7 +91,7 @@ namespace MonkeySheet.Tests
         }
 
         [Fact]
-        public void PriceTextShowsTheMissingSideAndTrimsOnlyTheAsk()
+        public void PriceTextShowsTheMissingSideTrimsOnlyTheAskAndFollowsTheEpic()
         {
             var cell = new MPriceCell(new Point(1, 1), "GBPUSD", 2) { MarketStatus = MarketStatus.Normal };
             cell.Ask = 1.2721;
@@ -93,6 +104,9 @@ namespace MonkeySheet.Tests
             cell.Ask = 151.35;
             cell.NumLeadingFigsToRemove = 8;
             Assert.Equal("1.2718 / 3500", cell.DisplayText());
+
+            cell.Epic = "UNKNOWN";
+            Assert.Equal("-- / --", cell.DisplayText());
         }
 
         [Fact]
