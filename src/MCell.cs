@@ -87,8 +87,8 @@ namespace MonkeySheet
       // are skipped. A key that appears twice makes Add throw.
       for (int i = 0; i < (splitOne.Length - 1); i += 2)
       {
-        string key = (string)splitOne.GetValue(i);
-        string val = (string)splitOne.GetValue(i + 1);
+        string key = splitOne[i];
+        string val = splitOne[i + 1];
 
         fidValues.Add(key, val);
       }

@@ -446,9 +446,9 @@ namespace MonkeySheet
         _cellHandler.AddCell(newCell, true);
 
         // Update the control we've got
-        if (_cellControls.ContainsKey(new Point(newCell.Coords.X, newCell.Coords.Y)))
+        if (_cellControls.ContainsKey(newCell.Coords))
         {
-          _cellControls[new Point(newCell.Coords.X, newCell.Coords.Y)].Cell = newCell;
+          _cellControls[newCell.Coords].Cell = newCell;
         }
 
         // For now reset the widths for safety
@@ -557,7 +557,7 @@ namespace MonkeySheet
           }
           else
           {
-            _monkeyMenu.Symbols.Add((cell.Cell as MPriceCell).Instrument.Symbol.ToUpper());
+            _monkeyMenu.Symbols.Add(priceCell.Instrument.Symbol.ToUpper());
           }
         }
       }

@@ -247,13 +247,13 @@ namespace MonkeySheet
             _paintTimer.Interval = 1000;
             // Update forces any pending invalidated regions, such as stale cells queued by the
             // price checker, to paint at least once a second.
-            _paintTimer.Tick += (param0, param1) => Update();
+            _paintTimer.Tick += (sender, args) => Update();
             _paintTimer.Start();
             
             _initialSizingTimer.Interval = 250;
             // For roughly 41 ticks of 250 ms (about 10 seconds) after a start, text offsets are
             // re-measured on each paint. This lets alignment follow text widths as prices arrive.
-            _initialSizingTimer.Tick += (param0, param1) =>
+            _initialSizingTimer.Tick += (sender, args) =>
             {
                 if (_numInitialPricesTimerTicks++ > 40)
                 {
@@ -444,7 +444,7 @@ namespace MonkeySheet
                     }
                     else
                     {
-                        _monkeyMenu.Symbols.Add(((MPriceCell)cell).Instrument.Symbol.ToUpper());
+                        _monkeyMenu.Symbols.Add(pc.Instrument.Symbol.ToUpper());
                     }
                 }
                 _monkeyMenu.CurrentCell = cell;
@@ -592,14 +592,13 @@ namespace MonkeySheet
 
         void editor_OnCellTypeChanged(MCell newCell)
         {
-            MethodInvoker invoke = null;
             // Cells the handler rejects are dropped without any change or commit.
             if (_cellHandler.CanAddCell(newCell))
             {
                 // The cell is added on the UI thread. The sizing timer is restarted so the new
                 // cell's text offsets get measured, and then the whole layout is committed to the
                 // controller.
-                if (invoke == null) invoke = new MethodInvoker(
+                BeginInvoke(new MethodInvoker(
                     () =>
                     {
                         SuspendLayout();
@@ -612,8 +611,7 @@ namespace MonkeySheet
                             _controller.SendCommit(_cellHandler.ToString());
                         }
                     }
-                );
-                BeginInvoke(invoke);
+                ));
             }
         }
 
