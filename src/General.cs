@@ -499,30 +499,30 @@ namespace MonkeySheet
             _menuFontSize = new ToolStripMenuItem("Font Size");
 
             _menuFontSizeXxLarge = new ToolStripMenuItem("Maximum");
-            // Each Tag is read back through float.Parse, so it must match its FontSize constant.
-            // Parsing follows the current culture, so a decimal tag such as 8.25 depends on the
-            // culture's decimal separator.
-            _menuFontSizeXxLarge.Tag = 22;
+            // Each Tag is its FontSize constant, read back through float.Parse. Parsing follows the
+            // current culture, so a decimal tag such as 8.25 depends on the culture's decimal
+            // separator.
+            _menuFontSizeXxLarge.Tag = FontSizeMax;
             _menuFontSizeXxLarge.CheckOnClick = true;
             _menuFontSizeXxLarge.CheckedChanged += MenuFontSizeXxLargeCheckedChanged;
 
             _menuFontSizeXLarge = new ToolStripMenuItem("Extra Large");
-            _menuFontSizeXLarge.Tag = 16;
+            _menuFontSizeXLarge.Tag = FontSizeXL;
             _menuFontSizeXLarge.CheckOnClick = true;
             _menuFontSizeXLarge.CheckedChanged += MenuFontSizeXLargeCheckedChanged;
 
             _menuFontSizeLarge = new ToolStripMenuItem("Large");
-            _menuFontSizeLarge.Tag = 12;
+            _menuFontSizeLarge.Tag = FontSizeLarge;
             _menuFontSizeLarge.CheckOnClick = true;
             _menuFontSizeLarge.CheckedChanged += MenuFontSizeLargeCheckedChanged;
 
             _menuFontSizeMedium = new ToolStripMenuItem("Medium");
-            _menuFontSizeMedium.Tag = 10;
+            _menuFontSizeMedium.Tag = FontSizeMedium;
             _menuFontSizeMedium.CheckOnClick = true;
             _menuFontSizeMedium.CheckedChanged += MenuFontSizeMediumCheckedChanged;
 
             _menuFontSizeNormal = new ToolStripMenuItem("Normal");
-            _menuFontSizeNormal.Tag = 8.25;
+            _menuFontSizeNormal.Tag = FontSizeNormal;
             _menuFontSizeNormal.CheckOnClick = true;
             _menuFontSizeNormal.CheckedChanged += MenuFontSizeNormalCheckedChanged;
 
