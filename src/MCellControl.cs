@@ -11,7 +11,7 @@ namespace MonkeySheet
         private const float DEFAULT_TEXT_SIZE = 8.25f;
 
         private MCell _cell;
-        private ToolTip _tooltits;
+        private ToolTip _toolTip;
 
         public MCellControl()
         {
@@ -97,10 +97,10 @@ namespace MonkeySheet
             }
         }
 
-        public ToolTip Tooltits{ set
+        public ToolTip ToolTip{ set
         {
-            _tooltits = value;
-            _tooltits.InitialDelay = 100;
+            _toolTip = value;
+            _toolTip.InitialDelay = 100;
         } }
 
         public void  TryRender()
@@ -126,12 +126,12 @@ namespace MonkeySheet
         void Label1MouseEnter(object sender, System.EventArgs e)
         {
             var xPriceCell = _cell as MPriceCell;
-            if (xPriceCell != null) _tooltits.SetToolTip(label1, xPriceCell.Epic);
+            if (xPriceCell != null) _toolTip.SetToolTip(label1, xPriceCell.Epic);
         }
 
         void Label1MouseLeave(object sender, System.EventArgs e)
         {
-            _tooltits.RemoveAll();
+            _toolTip.RemoveAll();
         }
 
         private void Label1MouseDown(object sender, MouseEventArgs e)

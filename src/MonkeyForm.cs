@@ -279,7 +279,7 @@ namespace MonkeySheet
         // Make a new cell control based on the cell
         MCellControl ctrl = new MCellControl();
         ctrl.ContextMenuStrip = _monkeyMenu;
-        ctrl.Tooltits = toolTip1;
+        ctrl.ToolTip = toolTip1;
         ctrl.Cell = cell;
         if (_cols.ContainsKey(cell.Coords.X) == false)
         {
