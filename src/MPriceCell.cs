@@ -264,7 +264,7 @@ namespace MonkeySheet
                 this.Instrument = instHandler.AddInstrument(value);
                 if (this._instrument == null)
                 {
-                    instHandler.InstrumentUpdateEvent += new InstrumentDefinition_Handler.InstrumentUpdateDelegate(this.m_instrumentHandler_InstrumentUpdateEvent);
+                    instHandler.InstrumentUpdateEvent += new InstrumentDefinition_Handler.InstrumentUpdateDelegate(this.instHandler_InstrumentUpdateEvent);
                 }
             }
         }
@@ -367,7 +367,7 @@ namespace MonkeySheet
         /// <param name="update">
         /// the update
         /// </param>
-        private void m_instrumentHandler_InstrumentUpdateEvent(IUpdate update)
+        private void instHandler_InstrumentUpdateEvent(IUpdate update)
         {
             InstrumentDefinitionUpdate instUp = update as InstrumentDefinitionUpdate;
             if (instUp != null)
