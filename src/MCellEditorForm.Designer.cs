@@ -44,7 +44,7 @@ namespace MonkeySheet
             this.colourPicker1 = new L2.CommonControls.ColourPicker();
             this.textBoxSecondParam = new System.Windows.Forms.TextBox();
             this.comboBoxThirdParam = new System.Windows.Forms.ComboBox();
-            this.label3 = new System.Windows.Forms.Label();
+            this.lblCellColour = new System.Windows.Forms.Label();
             this.lbSecondParamTitle = new System.Windows.Forms.Label();
             this.lblThirdParamTitle = new System.Windows.Forms.Label();
             this.lblCellType = new System.Windows.Forms.Label();
@@ -64,7 +64,7 @@ namespace MonkeySheet
             this.panelWithBorder1.Controls.Add(this.colourPicker1);
             this.panelWithBorder1.Controls.Add(this.textBoxSecondParam);
             this.panelWithBorder1.Controls.Add(this.comboBoxThirdParam);
-            this.panelWithBorder1.Controls.Add(this.label3);
+            this.panelWithBorder1.Controls.Add(this.lblCellColour);
             this.panelWithBorder1.Controls.Add(this.lbSecondParamTitle);
             this.panelWithBorder1.Controls.Add(this.lblThirdParamTitle);
             this.panelWithBorder1.Controls.Add(this.lblCellType);
@@ -158,15 +158,15 @@ namespace MonkeySheet
             this.comboBoxThirdParam.Size = new System.Drawing.Size(81, 22);
             this.comboBoxThirdParam.TabIndex = 7;
             // 
-            // label3
+            // lblCellColour
             // 
-            this.label3.ForeColor = System.Drawing.Color.White;
-            this.label3.Location = new System.Drawing.Point(13, 124);
-            this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(83, 14);
-            this.label3.TabIndex = 6;
-            this.label3.Text = "Cell Colour";
-            this.label3.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.lblCellColour.ForeColor = System.Drawing.Color.White;
+            this.lblCellColour.Location = new System.Drawing.Point(13, 124);
+            this.lblCellColour.Name = "lblCellColour";
+            this.lblCellColour.Size = new System.Drawing.Size(83, 14);
+            this.lblCellColour.TabIndex = 6;
+            this.lblCellColour.Text = "Cell Colour";
+            this.lblCellColour.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             // 
             // lbSecondParamTitle
             // 
@@ -231,7 +231,7 @@ namespace MonkeySheet
         private L2.CommonControls.PanelWithBorder panelWithBorder1;
         private System.Windows.Forms.TextBox textBoxSecondParam;
         private System.Windows.Forms.ComboBox comboBoxThirdParam;
-        private System.Windows.Forms.Label label3;
+        private System.Windows.Forms.Label lblCellColour;
         private System.Windows.Forms.Label lbSecondParamTitle;
         private System.Windows.Forms.Label lblThirdParamTitle;
         private System.Windows.Forms.Label lblCellType;

@@ -18,10 +18,10 @@ namespace MonkeySheet
         private L2.CommonControls.PanelWithBorder panelWithBorder1;
         private L2.CommonControls.GraphicsButton saveButton;
         private L2.CommonControls.GraphicsButton cancelButton;
-        private System.Windows.Forms.Label lblCellType;
+        private System.Windows.Forms.Label lblCols;
         private System.Windows.Forms.TextBox txCols;
         private System.Windows.Forms.TextBox txRows;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label lblRows;
 
         /// <summary>
         /// Required designer variable.
@@ -169,10 +169,10 @@ namespace MonkeySheet
             this.panelWithBorder1 = new L2.CommonControls.PanelWithBorder();
             this.txCols = new System.Windows.Forms.TextBox();
             this.txRows = new System.Windows.Forms.TextBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblRows = new System.Windows.Forms.Label();
             this.saveButton = new L2.CommonControls.GraphicsButton();
             this.cancelButton = new L2.CommonControls.GraphicsButton();
-            this.lblCellType = new System.Windows.Forms.Label();
+            this.lblCols = new System.Windows.Forms.Label();
             this.panelWithBorder1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -184,10 +184,10 @@ namespace MonkeySheet
             this.panelWithBorder1.BorderThickness = ((uint)(1u));
             this.panelWithBorder1.Controls.Add(this.txCols);
             this.panelWithBorder1.Controls.Add(this.txRows);
-            this.panelWithBorder1.Controls.Add(this.label1);
+            this.panelWithBorder1.Controls.Add(this.lblRows);
             this.panelWithBorder1.Controls.Add(this.saveButton);
             this.panelWithBorder1.Controls.Add(this.cancelButton);
-            this.panelWithBorder1.Controls.Add(this.lblCellType);
+            this.panelWithBorder1.Controls.Add(this.lblCols);
             this.panelWithBorder1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panelWithBorder1.GradientBackground = true;
             this.panelWithBorder1.Location = new System.Drawing.Point(0, 0);
@@ -212,17 +212,17 @@ namespace MonkeySheet
             this.txRows.TabIndex = 2;
             this.txRows.TextChanged += new System.EventHandler(TxRowsOrColsTextChanged);
             // 
-            // label1
+            // lblRows
             // 
-            this.label1.AutoSize = true;
-            this.label1.BackColor = System.Drawing.Color.Transparent;
-            this.label1.ForeColor = System.Drawing.Color.White;
-            this.label1.Location = new System.Drawing.Point(160, 10);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(37, 13);
-            this.label1.TabIndex = 15;
-            this.label1.Text = "Rows:";
-            this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblRows.AutoSize = true;
+            this.lblRows.BackColor = System.Drawing.Color.Transparent;
+            this.lblRows.ForeColor = System.Drawing.Color.White;
+            this.lblRows.Location = new System.Drawing.Point(160, 10);
+            this.lblRows.Name = "lblRows";
+            this.lblRows.Size = new System.Drawing.Size(37, 13);
+            this.lblRows.TabIndex = 15;
+            this.lblRows.Text = "Rows:";
+            this.lblRows.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // saveButton
             // 
@@ -266,17 +266,17 @@ namespace MonkeySheet
             this.cancelButton.TabIndex = 13;
             this.cancelButton.Click += new System.EventHandler(this.CancelButtonClick);
             // 
-            // lblCellType
+            // lblCols
             // 
-            this.lblCellType.AutoSize = true;
-            this.lblCellType.BackColor = System.Drawing.Color.Transparent;
-            this.lblCellType.ForeColor = System.Drawing.Color.White;
-            this.lblCellType.Location = new System.Drawing.Point(42, 9);
-            this.lblCellType.Name = "lblCellType";
-            this.lblCellType.Size = new System.Drawing.Size(50, 13);
-            this.lblCellType.TabIndex = 3;
-            this.lblCellType.Text = "Columns:";
-            this.lblCellType.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblCols.AutoSize = true;
+            this.lblCols.BackColor = System.Drawing.Color.Transparent;
+            this.lblCols.ForeColor = System.Drawing.Color.White;
+            this.lblCols.Location = new System.Drawing.Point(42, 9);
+            this.lblCols.Name = "lblCols";
+            this.lblCols.Size = new System.Drawing.Size(50, 13);
+            this.lblCols.TabIndex = 3;
+            this.lblCols.Text = "Columns:";
+            this.lblCols.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // MSetRowColumnsDialog
             // 
