@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Concurrent;
 using System.Windows.Forms;
-using System.Drawing.Printing;
 using L2.CommonControls;
 using System.Drawing;
-using System.Timers;
 
 namespace MonkeySheet
 {
